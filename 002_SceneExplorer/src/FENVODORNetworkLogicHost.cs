@@ -6,6 +6,7 @@ using System.Threading;
 using UnityEngine;
 using System.Collections.Generic;
 using System.IO;
+using Debug = UnityEngine.Debug;
 
 namespace SceneExplorer
 {

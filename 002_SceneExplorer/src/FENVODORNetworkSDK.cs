@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using UnityEngine;
+using Debug = UnityEngine.Debug;
 
 namespace SceneExplorer
 {
@@ -52,13 +53,13 @@ namespace SceneExplorer
         public static FENVODORNetworkConnectionState GetConnectionState(ITLGNetworkManager manager)
         {
             if (DebugNetworking) { Debug.Log(string.Format("GetConnectionState ConnectionGUID={0}", manager.GetConnectionGuid())); }
-            return FENVODORNetworkConnectionState.Disconnected;
+            return manager.GetState();
         }
 
         public static FENVODORNetworkConnectModes GetConnectionMode(ITLGNetworkManager manager)
         {
             if (DebugNetworking) { Debug.Log(string.Format("GetConnectionMode ConnectionGUID={0}", manager.GetConnectionGuid())); }
-            return FENVODORNetworkConnectModes.None;
+            return manager.GetMode();
         }
 
         public static void Disconnect(ITLGNetworkManager manager, FENVODORNetworkEndPoint endPoint, Action onSuccess, Action onFailure)

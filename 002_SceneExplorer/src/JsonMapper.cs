@@ -1,3 +1,5 @@
+using LitJson;
+
 namespace SceneExplorer {
 	internal enum Condition {
 		InArray,

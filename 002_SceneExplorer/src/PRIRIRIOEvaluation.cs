@@ -74,6 +74,8 @@ internal class PRIRIRIOEvaluation
 					isKeyGood = true;
 					isExpired = true;
 				}
+
+				break;
 			}
 
 			index++;

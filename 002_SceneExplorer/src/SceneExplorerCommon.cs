@@ -1,5 +1,6 @@
 using System.Diagnostics;
 using Debug = UnityEngine.Debug;
+using LitJson;
 
 namespace SceneExplorer
 {
@@ -38,6 +39,13 @@ namespace SceneExplorer
                 innerJSON = deserialized.innerJSON;
             }
         }
+    }
+
+    public class SceneExplorerCommon
+    {
+        static readonly string s_uid = System.Guid.NewGuid().ToString("N");   // User hash of this process
+
+        public static string GetUID() { return s_uid; }
     }
 
     public class CommandCommon

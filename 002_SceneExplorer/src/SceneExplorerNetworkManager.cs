@@ -39,6 +39,7 @@ namespace SceneExplorer
         public void CreateHost(FENVODORNetworkEndPoint endPoint)
         {
             FENVODORNetworkSDK.ConfigureHost();
+            m_endPoint = endPoint;
             m_commandHandler = new SceneExplorerCommandHandlerHost(this);
             m_mode = FENVODORNetworkConnectModes.Master;
             FENVODORNetworkSDK.HostServer(this, endPoint, CreateHost_OnSuccess, CreateHost_OnFailure);
@@ -57,6 +58,8 @@ namespace SceneExplorer
         public void ConnectToHost(FENVODORNetworkEndPoint endPoint)
         {
             FENVODORNetworkSDK.ConfigureClient();
+            m_endPoint = endPoint;
+            m_state = FENVODORNetworkConnectionState.Connecting;
             m_commandHandler = new SceneExplorerCommandHandlerClient(this);
             m_mode = FENVODORNetworkConnectModes.Client;
             FENVODORNetworkSDK.JoinServer(this, endPoint, JoinServer_OnSuccess, JoinServer_OnFailure);
@@ -85,6 +88,7 @@ namespace SceneExplorer
 
         public void Disconnect(FENVODORNetworkEndPoint endPoint)
         {
+            ClearCurrentConnections();
             FENVODORNetworkSDK.Disconnect(this, endPoint, Disconnect_OnSuccess, Disconnect_OnFailure);
         }
         private void Disconnect_OnSuccess()

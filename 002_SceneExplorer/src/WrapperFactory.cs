@@ -1,3 +1,5 @@
+using LitJson;
+
 namespace SceneExplorer {
 	/// <summary>
 	/// Takes no arguments, so a wrapper is created without any input.
