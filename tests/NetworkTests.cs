@@ -58,6 +58,22 @@ public class NetworkTests
     }
 
     [Fact]
+    public void TwoHostsShareAPortUntilBothDisconnect()
+    {
+        int port = Support.FreePort();
+        SceneExplorerWindow first = new SceneExplorerWindow();
+        SceneExplorerNetworkManager firstHost = Manager(first, port);
+        SceneExplorerWindow second = new SceneExplorerWindow();
+        SceneExplorerNetworkManager secondHost = Manager(second, port);
+        firstHost.CreateHost(first.m_endPoint);
+        secondHost.CreateHost(second.m_endPoint);
+        firstHost.Disconnect(first.m_endPoint);
+        Assert.Equal("Invalid request", Get(port, string.Format("/{0}_", second.m_connectionGUID)));
+        secondHost.Disconnect(second.m_endPoint);
+        Assert.True(Support.PortIsFree(port));
+    }
+
+    [Fact]
     public void AHostCannotListenOnATakenPort()
     {
         int port = Support.FreePort();
@@ -69,6 +85,10 @@ public class NetworkTests
         taken.Stop();
         Assert.Equal(FENVODORNetworkConnectionState.ConnectFailed, host.GetState());
         host.Disconnect(window.m_endPoint);
+        SceneExplorerNetworkManager retry = Manager(window, port);
+        retry.CreateHost(window.m_endPoint);
+        retry.Disconnect(window.m_endPoint);
+        Assert.True(Support.PortIsFree(port));
     }
 
     [Fact]

@@ -22,7 +22,7 @@ namespace SceneExplorer
             m_stayConnected = true;
             m_connect_OnSuccess = onSuccess;
             m_connect_OnFailure = onFailure;
-            if (!managers.Contains(manager)) { managers.Add(manager); }
+            lock (managers) { if (!managers.Contains(manager)) { managers.Add(manager); } }
             if (!m_requests.ContainsKey(manager.GetPanel()))
             {
                 RequestDetails rd = new RequestDetails();
@@ -102,7 +102,7 @@ namespace SceneExplorer
         public void Disconnect(List<ITLGNetworkManager> managers, ITLGNetworkManager manager, FENVODORNetworkEndPoint endPoint, Action onSuccess, Action onFailure)
         {
             m_stayConnected = false;
-            if (managers.Contains(manager)) { managers.Remove(manager); }
+            lock (managers) { if (managers.Contains(manager)) { managers.Remove(manager); } }
             if (onSuccess != null)
             {
                 onSuccess();

@@ -46,8 +46,6 @@ namespace SceneExplorer
                         m_listeners[endPoint.Port] = new ListenerDetails();
                     }
 
-                    if (!m_listeners[endPoint.Port].m_users.Contains(manager)) { m_listeners[endPoint.Port].m_users.Add(manager); }
-
                     // Start listening
                     HttpListener listener = new HttpListener();
 
@@ -86,7 +84,8 @@ namespace SceneExplorer
                     Debug.Log("Recycling http listener");
                 }
 
-                if (!managers.Contains(manager)) { managers.Add(manager); }
+                if (!m_listeners[endPoint.Port].m_users.Contains(manager)) { m_listeners[endPoint.Port].m_users.Add(manager); }
+                lock (managers) { if (!managers.Contains(manager)) { managers.Add(manager); } }
                 if (onSuccess != null)
                 {
                     onSuccess();
@@ -149,7 +148,9 @@ namespace SceneExplorer
 
                                     if (!handled)
                                     {
-                                        foreach (ITLGNetworkManager mgr in managers)
+                                        ITLGNetworkManager[] current;
+                                        lock (managers) { current = managers.ToArray(); }
+                                        foreach (ITLGNetworkManager mgr in current)
                                         {
                                             if (req.Url.LocalPath.ToLower().StartsWith(mgr.GetConnectionGuid().ToLower()))
                                             {
@@ -226,7 +227,7 @@ namespace SceneExplorer
         public void Disconnect(List<ITLGNetworkManager> managers, ITLGNetworkManager manager, FENVODORNetworkEndPoint endPoint, Action onSuccess, Action onFailure)
         {
             Debug.Log(string.Format("Disconnect ConnectionGUID={0}", manager.GetConnectionGuid()));
-            if (managers.Contains(manager)) { managers.Remove(manager); }
+            lock (managers) { if (managers.Contains(manager)) { managers.Remove(manager); } }
             if (m_listeners.ContainsKey(endPoint.Port)
                 && m_listeners[endPoint.Port] != null
                 && m_listeners[endPoint.Port].m_listener != null)
