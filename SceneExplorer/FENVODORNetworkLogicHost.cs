@@ -155,12 +155,12 @@ namespace SceneExplorer
                                             if (req.Url.LocalPath.ToLower().StartsWith(mgr.GetConnectionGuid().ToLower()))
                                             {
                                                 response.ContentType = "application/json";
-                                                if (req.Url.Query.Length < 4) { sb.Append("Invalid request"); }
+                                                if (req.Url.Query.Length < 4) { sb.Append(FENVODORNetworkSDK.REQUEST_INVALID); }
                                                 else
                                                 {
                                                     string jrequest = req.Url.Query.Substring(3);
                                                     string json = WWW.UnEscapeURL(jrequest);
-                                                    if (string.IsNullOrEmpty(json)) { sb.Append("Invalid request"); }
+                                                    if (string.IsNullOrEmpty(json)) { sb.Append(FENVODORNetworkSDK.REQUEST_INVALID); }
                                                     else
                                                     {
                                                         SceneExplorer.Command receivedCommand = new Command(json);
